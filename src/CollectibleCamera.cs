@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class CollectibleCamera: MonoBehaviour {
+	private bool WasTriggered = false;
+
+	private AudioSource audioSrc;
+	void Start()
+	{
+		this.audioSrc = FindObjectOfType<Game>().AudioCollectCam;
+	}
+
+	void OnTriggerEnter2D(Collider2D other)
+	{
+	    if(other.name == "BaseCharacter" && !this.WasTriggered)
+	    {
+			this.WasTriggered = true;
+
+			Destroy(this.gameObject);
+			this.audioSrc.Play();
+			
+			FindObjectOfType<Character>().CollectCamera();
+	    }
+	}
+}

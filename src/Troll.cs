@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Troll : MonoBehaviour 
+{
+    void OnDisable()
+    {
+        GetComponent<PolygonCollider2D>().enabled = true;
+    }
+}
