@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Assets.Scripts.Client;
 using System.Linq;
-using GoogleMobileAds.Api;
 using Assets.Scripts.Client.Powerups;
 using System.Collections;
 using UnityEngine.UI;

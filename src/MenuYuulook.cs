@@ -35,7 +35,7 @@ public class MenuYuulook : MonoBehaviour
     Vector3 touchStart;
     Game game;
 
-    void Start()
+    void Awake()
     {
         game = FindObjectOfType<Game>();
     }

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Assets.Scripts.Client;
 using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
 
 public class UIAchievementRow : MonoBehaviour
 {

@@ -73,7 +73,7 @@ namespace Assets.Scripts.Client {
                     {
                         ((YuuCharacter)compatItem).IsFollowed = !string.IsNullOrEmpty(item["followed"].ToString());
 
-                        var extra = dictionary["extra"] as IDictionary;
+                        var extra = item["extra"] as IDictionary;
                         if(extra != null)
                         {
                             ((YuuCharacter)compatItem).PromoLink = extra["promo_link"].ToString();

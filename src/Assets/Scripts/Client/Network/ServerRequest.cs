@@ -16,7 +16,7 @@ namespace Assets.Scripts.Client.Network {
             get; private set;
         }
 
-        public const string BaseURL = "https://api.game-backend.example/api/";
+        public static readonly string BaseURL = Environment.GetEnvironmentVariable("YUU_API_URL") ?? "https://api.game-backend.example/api/";
 
         private static int NextIssuedSerialNr;
         public int SerialNr {

@@ -1,0 +1,4 @@
+namespace Assets.Scripts.Client {
+    public enum AchievementScope {
+    }
+}
