@@ -183,7 +183,7 @@ public static class Scenes
     static GameObject Character()
     {
         var character = Obj("BaseCharacter", null, typeof(Rigidbody2D), typeof(ConstantForce2D), typeof(Animator), typeof(SpriteRenderer));
-        character.transform.position = new Vector3(0, -3.225f);
+        character.transform.position = new Vector3(0, -3.31f);
         var box = character.AddComponent<BoxCollider2D>();
         box.size = new Vector2(0.6f, 1.6f);
         box.offset = new Vector2(0, 0.8f);
@@ -216,7 +216,7 @@ public static class Scenes
 
         var enemy = withObstacle ? Add<Gemann>(Obj("Gemann", objects)).gameObject : Obj("Spinne", objects);
         enemy.tag = "Enemy";
-        var size = withObstacle ? new Vector2(0.6f, 1.2f) : new Vector2(0.8f, 0.115f);
+        var size = withObstacle ? new Vector2(0.6f, 1.2f) : new Vector2(0.8f, 0.03f);
         enemy.AddComponent<BoxCollider2D>().size = size;
         enemy.transform.position = new Vector3(8, -3.32f + size.y / 2);
 

@@ -63,6 +63,7 @@ public class HighscoresTable : MonoBehaviour
         {
             int runnerId = int.Parse(you["runner"].ToString());
             YouRow.Icon = Game.Instance.Characters.Find(c => c.Id == runnerId).MiniImage;
+            YouRow.Name = Game.Instance.User.DisplayName;
             YouRow.Views = int.Parse(you["points"].ToString());
             YouRow.Place = int.Parse(you["rank"].ToString());
         }

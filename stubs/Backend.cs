@@ -115,7 +115,7 @@ public class Backend
         switch (path)
         {
             case "login":
-                account = new Account { Id = accounts.Count + 1, Hash = Guid.NewGuid().ToString("N"), Credits = 250, Ads = 3 };
+                account = new Account { Id = accounts.Count + 1, Hash = Guid.NewGuid().ToString("N"), Credits = 500, Ads = 3 };
                 account.Name = "Runner" + account.Id;
                 foreach (var free in new[] { 1, 2, 4, 20 })
                     account.Items[free] = 1;
