@@ -55,7 +55,7 @@ namespace UnityEngine
     public class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool activeSelf = true, kept, asset;
+        internal bool activeSelf = true, kept;
 
         public string tag = "Untagged";
         public int layer;
@@ -207,6 +207,7 @@ namespace UnityEngine
         readonly IEnumerator routine;
         object waitingFor;
         float resumeAt;
+        int yieldedAt;
         internal bool done;
 
         internal Coroutine(IEnumerator routine)
@@ -214,8 +215,11 @@ namespace UnityEngine
             this.routine = routine;
         }
 
+        // Never on the frame it yielded in.
         internal bool Ready()
         {
+            if (yieldedAt == Host.frame)
+                return false;
             switch (waitingFor)
             {
                 case WaitForSeconds _: return Time.time >= resumeAt - 0.0001f;
@@ -238,6 +242,7 @@ namespace UnityEngine
                 done = true;
             }
             waitingFor = done ? null : routine.Current;
+            yieldedAt = Host.frame;
             if (waitingFor is WaitForSeconds wait)
                 resumeAt = Time.time + wait.seconds;
         }
