@@ -21,7 +21,8 @@ public class ShopTests
     {
         Play.Start();
         Play.Connect();
-        var screen = Play.Do("click UI SwitchToPanel LookPanel", "click LookPanel ChangeLook 1", "swipe left", "show");
+        Assert.Contains("SelectText1: Junge", Play.Do("click UI SwitchToPanel LookPanel", "show"));
+        var screen = Play.Do("click LookPanel ChangeLook 1", "swipe left", "show");
         Assert.Contains("SelectText1: Badezimmer", screen);
         Assert.Contains("Costs: 300", screen);
         Play.Do("click LookPanel SelectLook", "wait 0.1", "click LookPanel SelectLook");
