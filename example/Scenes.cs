@@ -98,13 +98,13 @@ public static class Scenes
         ui.TwitterButton = Button(root, "TwitterButton", "Twitter");
         Add<TextYuuros>(ui.YuurosOverlay = Obj("YuurosOverlay", root, typeof(Text)));
         ui.ConnectIndicator = Label(root, "ConnectIndicator", "Verbinde ...").gameObject;
-        var gameOver = Add<UIGameover>(Overlay(root, ui.GameOverOverlay = Obj("GameOverOverlay", root), "Game Over"));
+        var gameOver = Add<UIGameover>(Overlay(ui.GameOverOverlay = Obj("GameOverOverlay", root), "Game Over"));
         gameOver.TweetButton = Button(gameOver.gameObject, "TweetButton", "Tweeten");
         gameOver.YuurosLockedOverlay = Label(gameOver.gameObject, "YuurosLocked", "Verbinde dich, um Yuuros zu sammeln").gameObject;
-        Add<UIPause>(Overlay(root, ui.PauseOverlay = Obj("PauseOverlay", root), "Pause"));
-        Add<UINewApp>(Overlay(root, ui.NewAppOverlay = Obj("NewAppOverlay", root), "Neue App!"));
-        Overlay(root, ui.SaveMeOverlay = Obj("SaveMeOverlay", root), "Rette mich");
-        Overlay(root, ui.RateMeOverlay = Obj("RateMeOverlay", root), "Bewerte uns");
+        Add<UIPause>(Overlay(ui.PauseOverlay = Obj("PauseOverlay", root), "Pause"));
+        Add<UINewApp>(Overlay(ui.NewAppOverlay = Obj("NewAppOverlay", root), "Neue App!"));
+        Overlay(ui.SaveMeOverlay = Obj("SaveMeOverlay", root), "Rette mich");
+        Overlay(ui.RateMeOverlay = Obj("RateMeOverlay", root), "Bewerte uns");
 
         game.CharacterPrefab = Character();
         game.LevelSections = new GameObject[0];
@@ -156,7 +156,7 @@ public static class Scenes
         return panel;
     }
 
-    static GameObject Overlay(GameObject root, GameObject overlay, string title)
+    static GameObject Overlay(GameObject overlay, string title)
     {
         Label(overlay, "Title", title);
         overlay.SetActive(false);
