@@ -109,7 +109,8 @@ public static class Scenes
         game.CharacterPrefab = Character();
         game.LevelSections = new GameObject[0];
         Fill(game);
-        game.LevelSections = new[] { Section("LevelSectionA", false), Section("LevelSectionB", true) };
+        var goodies = new[] { Goodie<CollectibleCamera>("Camera"), Goodie<CollectibleYuuro>("Yuuro"), Goodie<CollectibleViewbot>("Viewbot") };
+        game.LevelSections = new[] { Section("LevelSectionA", goodies, false), Section("LevelSectionB", goodies, true) };
         FillAll();
     }
 
@@ -193,7 +194,7 @@ public static class Scenes
     }
 
     // Laid out by LevelSectionGenerator in edit mode, its floor on the Ground layer; goodies and an enemy, in B an obstacle.
-    static GameObject Section(string name, bool withObstacle)
+    static GameObject Section(string name, GameObject[] goodies, bool withObstacle)
     {
         var section = Obj(name);
         section.tag = "LevelSection";
@@ -204,7 +205,6 @@ public static class Scenes
                 tile.gameObject.layer = LayerMask.NameToLayer("Ground");
 
         var objects = section.transform.FindChild("Objects").gameObject;
-        var goodies = new[] { Goodie<CollectibleCamera>("Camera"), Goodie<CollectibleYuuro>("Yuuro"), Goodie<CollectibleViewbot>("Viewbot") };
         foreach (var x in new[] { 2f, 5f, 12f })
         {
             var spawner = Add<SpawnGoodie>(Obj("GoodieSpawner", objects));
