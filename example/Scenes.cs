@@ -64,7 +64,9 @@ public static class Scenes
         powerups.UnlockQuestion = Question(powerups.gameObject, out powerups.UnlockDesc, out powerups.UnlockMoney);
 
         ui.PowerupSelectionPanel = Panel(root, ui, "PowerUpsSelectionPanel", "Powerups wählen");
-        Add<UIPowerUpsActivate>(ui.PowerupSelectionPanel).PowerupPrefab = Item<UIPowerUpsItemActivate>("PowerUpChoice");
+        var choice = Item<UIPowerUpsItemActivate>("PowerUpChoice");
+        choice.GetComponent<UIPowerUpsItemActivate>().IsActiveSign = Label(choice, "IsActiveSign", "Gewählt").gameObject;
+        Add<UIPowerUpsActivate>(ui.PowerupSelectionPanel).PowerupPrefab = choice;
         Add<UIAchievements>(Panel(root, ui, "AchievementsPanel", "Erfolge")).AchievementPrefab = Item<UIAchievementRow>("AchievementRow");
 
         var highscores = Add<HighscoresTable>(Panel(root, ui, "HighscoresPanel", "Bestenliste"));
@@ -188,6 +190,8 @@ public static class Scenes
         var box = character.AddComponent<BoxCollider2D>();
         box.size = new Vector2(0.6f, 1.6f);
         box.offset = new Vector2(0, 0.8f);
+        character.GetComponent<Rigidbody2D>().gravityScale = 2;
+        character.GetComponent<ConstantForce2D>().force = new Vector2(0, 12);
         character.GetComponent<ConstantForce2D>().enabled = false;
         Add<global::Character>(character).MiniCam = Host.Prefab(Obj("MiniCam", null, typeof(Rigidbody2D), typeof(SpriteRenderer)));
         return Host.Prefab(character);

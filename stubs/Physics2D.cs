@@ -1,5 +1,5 @@
-// Stand-in for Unity's 2D physics: boxes that overlap, triggers, collision messages and the push out of an overlap.
-// No gravity and no forces: bodies do not move by themselves.
+// Stand-in for Unity's 2D physics: bodies moved by gravity and forces (every mass is 1), boxes that overlap,
+// triggers, collision messages and the push out of an overlap. No rotation, friction or bounce.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,14 +11,18 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
+        public float gravityScale = 1;
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
+            float share = mode == ForceMode2D.Impulse ? 1 : Time.fixedDeltaTime;
+            velocity = new Vector2(velocity.x + force.x * share, velocity.y + force.y * share);
         }
     }
 
     public class ConstantForce2D : Behaviour
     {
+        public Vector2 force;
     }
 
     public class Collider2D : Behaviour
@@ -70,6 +74,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
+        public static Vector2 gravity = new Vector2(0, -9.81f);
         static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
         static List<BoxCollider2D> Boxes() => Host.Live().SelectMany(g => g.components.OfType<BoxCollider2D>()).Where(b => b.enabled).ToList();
@@ -100,6 +105,15 @@ namespace UnityEngine
 
         internal static void Step()
         {
+            foreach (var rigid in Host.Live().SelectMany(g => g.components.OfType<Rigidbody2D>()).ToList())
+            {
+                var constant = rigid.GetComponent<ConstantForce2D>();
+                rigid.AddForce(new Vector2(gravity.x * rigid.gravityScale, gravity.y * rigid.gravityScale));
+                if (constant != null && constant.enabled)
+                    rigid.AddForce(constant.force);
+                rigid.transform.position += (Vector3)rigid.velocity * Time.fixedDeltaTime;
+            }
+
             var boxes = Boxes();
             var now = new HashSet<(Collider2D, Collider2D)>();
             foreach (var body in boxes.Where(b => b.GetComponent<Rigidbody2D>() != null).ToList())
@@ -123,7 +137,13 @@ namespace UnityEngine
                         }
                     }
                     if (body.enabled && other.enabled && !body.isTrigger && !other.isTrigger && Overlap(body, other, out normal, out depth))
+                    {
                         body.transform.position += (Vector3)normal * depth;
+                        var rigid = body.GetComponent<Rigidbody2D>();
+                        float into = rigid.velocity.x * normal.x + rigid.velocity.y * normal.y;
+                        if (into < 0)
+                            rigid.velocity = new Vector2(rigid.velocity.x - normal.x * into, rigid.velocity.y - normal.y * into);
+                    }
                 }
             }
             touching = now;

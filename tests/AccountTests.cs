@@ -8,12 +8,15 @@ public class AccountTests
 {
     static Game Game => Game.Instance;
 
+    // Each jump lands before the next starts.
     static void Jumps(int count)
     {
         for (int i = 0; i < count; i++)
         {
             Game.CurrentCharacter.StartJump();
-            Host.Run(0.3f);
+            do
+                Host.Frame();
+            while (Game.CurrentCharacter.GetComponent<Rigidbody2D>().velocity.y != 0);
         }
     }
 
@@ -98,7 +101,7 @@ public class AccountTests
         Play.Do("click UI SwitchToPanel StatisticsPanel");
         Assert.Equal(new[] { "1", "2", "3" }, new[] { "Letzter", "Bester", "Gesamt" }.Select(t => jumps.transform.FindChild(t).GetComponent<UnityEngine.UI.Text>().text));
         var runtime = Host.Find("Runtime").transform.FindChild("Gesamt").GetComponent<UnityEngine.UI.Text>().text;
-        Assert.Equal("0:00:01", runtime);
+        Assert.Equal("0:00:04", runtime);
     }
 
     [Fact]
@@ -106,9 +109,13 @@ public class AccountTests
     {
         Play.Start();
         Play.Connect();
-        Play.Run(0.1f);
-        Jumps(11);
-        Play.Do("click BaseCharacter Kill", "wait 0.1");
+        foreach (var jumps in new[] { 4, 4, 3 })
+        {
+            // Four jumps fit into the first, safe sections of a run.
+            Play.Run(0.1f);
+            Jumps(jumps);
+            Play.Do("click BaseCharacter Kill", "wait 0.1");
+        }
         Play.Start(again: true);
 
         var screen = Play.Do("click UI SwitchToPanel AchievementsPanel", "wait 0.04", "show");

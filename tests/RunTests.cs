@@ -50,6 +50,61 @@ public class RunTests
         Assert.True(Gain(2) > 10 * two);
     }
 
+    // Runs until the first obstacle is that long ahead of the runner; enemies on the way cost cameras only.
+    static GameObject ObstacleAhead(float seconds)
+    {
+        while (true)
+        {
+            Game.CollectedCameras = 1;
+            var obstacle = Object.FindObjectsOfType<GameObject>().Where(g => g.name == "TheObstacle" && g.transform.position.x > 0.8f).OrderBy(g => g.transform.position.x).FirstOrDefault();
+            if (obstacle != null && obstacle.transform.position.x - 0.8f < 7 * seconds)
+                return obstacle;
+            Host.Frame();
+        }
+    }
+
+    [Fact]
+    public void ATapHalfASecondAheadClearsTheObstacleThatEndsARunWithout()
+    {
+        Play.Start();
+        Play.Run();
+        ObstacleAhead(0.5f);
+        Host.Run(1);
+        Assert.True(Game.CurrentCharacter.IsDead);
+
+        Play.Run();
+        var obstacle = ObstacleAhead(0.5f);
+        Play.Do("tap");
+        Host.Run(1);
+        Assert.False(Game.CurrentCharacter.IsDead);
+        Assert.True(obstacle.transform.position.x < -0.8f);
+    }
+
+    [Fact]
+    public void AHeldPressRisesHigherThanATapAndAirJordansHigherStill()
+    {
+        Play.Start();
+        float Highest(string tap)
+        {
+            Play.Run(2);
+            Play.Do(tap);
+            float highest = float.MinValue;
+            for (int frame = 0; frame < 60; frame++)
+            {
+                Host.Frame();
+                highest = System.Math.Max(highest, Game.CurrentCharacter.transform.position.y);
+            }
+            return highest;
+        }
+        var tapped = Highest("tap");
+        var held = Highest("tap 0.4");
+        var airJordans = Game.PowerUps.Single(p => p.Name == "Air Jordans");
+        airJordans.Owned = 1;
+        airJordans.IsActive = true;
+        Assert.True(held > tapped);
+        Assert.True(Highest("tap 0.4") > held);
+    }
+
     [Fact]
     public void AHitCostsTheCamerasAndLeatherbackHalvesTheLoss()
     {
@@ -119,10 +174,6 @@ public class RunTests
         foreach (var powerup in Game.ActivePowerUps)
             powerup.ManipulateGoodieSpawnRate(new GameObject("Viewbot"), ref rate);
         Assert.Equal(0.4f, rate);
-
-        Game.CurrentCharacter.StartJump();
-        Host.Run(0.3f);
-        Assert.True(Game.CurrentCharacter.GetComponent<ConstantForce2D>().enabled, "Air Jordans: longer than 0.27 s");
 
         var views = Game.GatheredViews;
         Play.Enemy(0, 0.03f);

@@ -112,7 +112,9 @@ public class ShopTests
         Assert.Single(Object.FindObjectsOfType<UIPowerUpsItemActivate>());
         Assert.Contains("Title: Lederjacke", screen);
         Assert.Contains("Owned: 5x", screen);
-        Play.Do("click PowerUpChoice(Clone) ToggleActive", "click Game StartGame");
+        Assert.DoesNotContain("Gewählt", screen);
+        Assert.Contains("IsActiveSign: Gewählt", Play.Do("click PowerUpChoice(Clone) ToggleActive", "show"));
+        Play.Do("click Game StartGame");
         Assert.Equal(new[] { leatherback.Associated.Id }, Game.CurrentGame.UsedPowerups);
     }
 }
