@@ -1,5 +1,5 @@
 // Stand-in for Unity's 2D physics: bodies moved by gravity and forces (every mass is 1), boxes that overlap,
-// triggers, collision messages and the push out of an overlap. No rotation, friction or bounce.
+// triggers, collision messages and the push out of an overlap. No rotation or bounce; a body standing on a box stops sliding.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -143,6 +143,8 @@ namespace UnityEngine
                         float into = rigid.velocity.x * normal.x + rigid.velocity.y * normal.y;
                         if (into < 0)
                             rigid.velocity = new Vector2(rigid.velocity.x - normal.x * into, rigid.velocity.y - normal.y * into);
+                        if (normal.y > 0)
+                            rigid.velocity = new Vector2(0, rigid.velocity.y);
                     }
                 }
             }
