@@ -362,6 +362,7 @@ public class Game : MonoBehaviour
         CurrentGame.GatheredViews = GatheredViews;
         CurrentGame.CollectedYuuros = CollectedYuuros;
         LastGame = CurrentGame;
+        CurrentGame = null;
         LastGame.Save(DataPath("lastgame.dat"));
 
         HighscoresGames = HighscoresGames ?? new YuuGame();
@@ -379,7 +380,7 @@ public class Game : MonoBehaviour
         PlayerPrefs.Save();
 
         UI.GameOverOverlay.SetActive(true);
-        Analytics.LogEvent("Game", "Death", CurrentGame.CharacterId.ToString(), (long)GatheredViews);
+        Analytics.LogEvent("Game", "Death", LastGame.CharacterId.ToString(), (long)GatheredViews);
     }
 
     public void PauseGame()

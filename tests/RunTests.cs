@@ -22,6 +22,9 @@ public class RunTests
         Assert.True(Game.CurrentCharacter.IsDead);
         Assert.True(Game.LastGame.RunTime > 5, "the first two sections have no obstacle, more come");
         Assert.Equal(1, Game.LastGame.JumpsMade);
+        var cameras = Game.LastGame.CollectedCameras;
+        Game.CurrentCharacter.CollectCamera();
+        Assert.Equal(cameras, Game.LastGame.CollectedCameras);
         Assert.True(Game.HasDoneTutorials);
         Host.Run(1.1f);
         Assert.Contains("ViewsText: " + ((int)Game.LastGame.GatheredViews).ToString("#,0"), Play.Do("show"));
