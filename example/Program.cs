@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 
-// The start, in Unity's player's place: the backend stand-in, the data folder, the scenes, then typed commands until the input ends.
+// The start, in Unity's player's place: the backend stand-in, the data folder, the scenes, then typed commands until the input ends, and PlayerPrefs written as the player does when it quits.
 public static class Program
 {
     static Backend backend;
@@ -13,6 +13,7 @@ public static class Program
         string line;
         while ((line = Console.ReadLine()) != null)
             Host.Command(line);
+        PlayerPrefs.Save();
     }
 
     public static void Start(string dataPath)
