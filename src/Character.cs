@@ -176,7 +176,8 @@ public class Character : MonoBehaviour {
 
                 LooseCameras();
                 MakeInvincible();
-                character.DeathSound.Play();
+                if (character != null)
+                    character.DeathSound.Play();
             }
         }
 
@@ -266,7 +267,8 @@ public class Character : MonoBehaviour {
         rigid.AddForce(new Vector2(-2, 14), ForceMode2D.Impulse);
         IsDead = true;
         game.CharacterDeath();
-        character.DeathSound.Play();
+        if (character != null)
+            character.DeathSound.Play();
     }
 
     public void StartJump() {

@@ -136,10 +136,21 @@ public class RunTests
     {
         Play.Start();
         Play.Run();
-        Play.Enemy(0.4f, 1.2f);
+        var enemy = Play.Enemy(0.4f, 1.2f);
         Host.Run(0.1f);
         Assert.True(Game.CurrentCharacter.IsDead);
         Assert.True(Game.UI.GameOverOverlay.activeInHierarchy);
+
+        // a character that the catalogue lacks runs in the default look, and is hit and dies alike
+        Object.Destroy(enemy);
+        Game.User.SelectedCharacterId = 0;
+        Play.Run();
+        Game.CollectedCameras = 1;
+        Play.Enemy(0.4f, 1.2f);
+        var printed = Play.Printed("wait 0.04", "click BaseCharacter Kill", "wait 0.1");
+        Assert.Equal(0, Game.CollectedCameras);
+        Assert.True(Game.CurrentCharacter.IsDead);
+        Assert.DoesNotContain("Fehler", printed);
     }
 
     [Fact]
