@@ -99,9 +99,9 @@ public class Character : MonoBehaviour {
 
         if (!IsDead) {
             if (!IsGrouded)
-                game.LogGameEvent(GameEvent.AirTime, (double)Time.deltaTime);
+                game.LogGameEvent(GameEvent.AirTime, Time.deltaTime);
             else if (IsSliding)
-                game.LogGameEvent(GameEvent.SlideTime, (double)Time.deltaTime);
+                game.LogGameEvent(GameEvent.SlideTime, Time.deltaTime);
         }
     }
 
@@ -141,7 +141,7 @@ public class Character : MonoBehaviour {
             }
             game.GatheredViews += views;
 
-            game.LogGameEvent(GameEvent.RunTime, (double)Time.fixedDeltaTime);
+            game.LogGameEvent(GameEvent.RunTime, Time.fixedDeltaTime);
             game.LogGameEvent(GameEvent.GetViews, views);
         }
     }

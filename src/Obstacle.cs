@@ -55,7 +55,7 @@ public class Obstacle : MonoBehaviour
 
         var spawnThis = possible[UnityEngine.Random.Range(0, possible.Length)];
 
-        var obstacle = (GameObject)Instantiate(spawnThis);
+        var obstacle = Instantiate(spawnThis);
         obstacle.name = "TheObstacle";
         obstacle.transform.parent = transform;
         obstacle.transform.position = transform.position;

@@ -61,7 +61,7 @@ public class SpawnGoodie : MonoBehaviour
                 float spawnThis = UnityEngine.Random.Range(0, possibles.Last().ChanceHigh);
                 var thingToSpawn = possibles.First(a => a.ChanceLow <= spawnThis && a.ChanceHigh > spawnThis);
 
-                var go = (GameObject)Instantiate(thingToSpawn.Item);
+                var go = Instantiate(thingToSpawn.Item);
                 go.name = "Goodie";
                 go.transform.parent = transform;
                 go.transform.position = spawnpt;
