@@ -37,7 +37,7 @@ public class HighscoresTable : MonoBehaviour
 
         LoadingIndicator.SetActive(true);
 
-        var req = new ServerRequest(RequestType.Highscores, null, response =>
+        new ServerRequest(RequestType.Highscores, null, response =>
             {
                 LoadingIndicator.SetActive(false);
 

@@ -160,7 +160,7 @@ public class MenuYuulook : MonoBehaviour
             {
                 int itemId = currentLook == Look.Character ? game.Characters[CurrentCharacterIndex].Id : game.Rooms[CurrentRoomIndex].Id;
 
-                var request = new ServerRequest(RequestType.UnlockItem, new Dictionary<string, object>()
+                new ServerRequest(RequestType.UnlockItem, new Dictionary<string, object>()
                 {
                     {"itemId", itemId.ToString()}
                 }, ItemUnlocked, null);
@@ -176,7 +176,7 @@ public class MenuYuulook : MonoBehaviour
         }
         else
         {
-            var request = new ServerRequest(RequestType.UnlockItem, new Dictionary<string, object>()
+            new ServerRequest(RequestType.UnlockItem, new Dictionary<string, object>()
                 {
                     {"itemId", game.Characters[CurrentCharacterIndex].FollowItemId.ToString()}
                 }, ItemUnlocked, null);

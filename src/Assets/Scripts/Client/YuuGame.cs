@@ -61,7 +61,7 @@ namespace Assets.Scripts.Client {
 
             var checksum = GenerateMD5(string.Format(checksumPattern, CharacterId, (long)GatheredViews, CollectedYuuros, BeatenEnemies, JumpsMade, CollectedViralVideos, CollectedCollabs, (long)RunTime, CollectedCameras, Timestamp.ToString("yyyy-MM-dd") + "T" + Timestamp.ToString("HH:mm:ss") + "Z"));
 
-            var req = new ServerRequest(RequestType.GameActions, new Dictionary<string, object> {
+            new ServerRequest(RequestType.GameActions, new Dictionary<string, object> {
                                                                                                     {"hid", CharacterId.ToString()},
                                                                                                     {"pid", ((long)GatheredViews).ToString()},
                                                                                                     {"crid", CollectedYuuros.ToString()},
