@@ -83,7 +83,7 @@ namespace Assets.Scripts.Client {
                 } //Not compatible
                 else if(item["type"].ToString() == "3")
                 {
-                    var ss = new YuuItem {
+                    var shopItem = new YuuItem {
                                              Id = itemId,
                                              Name = item["name"].ToString(),
                                              Text = item["desc"].ToString(),
@@ -102,7 +102,7 @@ namespace Assets.Scripts.Client {
                                                                                       : null
                                          };
 
-                    g.ShopItems.Add(ss);
+                    g.ShopItems.Add(shopItem);
                 }
             }
 

@@ -11,14 +11,14 @@ namespace Assets.Scripts.Client.Network {
     }
     
     public static class RequestTypeExt {
-        public static string ToUrl(this RequestType evt) {
-            var attribute = Attribute.GetCustomAttribute(typeof(RequestType).GetField(evt.ToString()), typeof(RequestUrlAttribute)) as RequestUrlAttribute;
+        public static string ToUrl(this RequestType type) {
+            var attribute = Attribute.GetCustomAttribute(typeof(RequestType).GetField(type.ToString()), typeof(RequestUrlAttribute)) as RequestUrlAttribute;
 
             if (attribute != null) {
                 return attribute.Url;
             }
 
-            return evt.ToString();
+            return type.ToString();
         }
     }
 }
